@@ -8,7 +8,8 @@ public static class Strings
         {"Tutorial", "A basic tutorial where you will be shown basic movements such as moving and jumping"},
         {"1","This level is just tutorial, but this time it's actually timed"},
         {"2","Slightly harder level that appears as you move on"},
-        {"3","A level set in space, that means lower gravity..."}
+        {"3","A level set in space, that means lower gravity..."},
+        {"Playground","A place to try out every move without a timer"}
     };
 
     public static Dictionary<string, string> levelInfoListCZ = new Dictionary<string, string>()
@@ -16,7 +17,8 @@ public static class Strings
         {"Tutorial", "Základní tutoriál, kde se naučíte základní pohyb jako například pohyb a skákání"},
         {"1","Tutoriál, jenomže tentokrát je na čas"},
         {"2","Poněkud složitější úroveň, která se objevuje s postupem"},
-        {"3","Úroveň, která se odehrává ve vesmíru, to znamená slabší gravitace..."}
+        {"3","Úroveň, která se odehrává ve vesmíru, to znamená slabší gravitace..."},
+        {"Playground","Místo, kde si vyzkoušíte každý pohyb bez časomíry"}
     };
 
     public static Dictionary<string, List<decimal>> medalTimesList = new Dictionary<string, List<decimal>>()
