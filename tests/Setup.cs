@@ -1,17 +1,69 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-static class Setup
+// Runs the game through the example's scenes and the host, as a player would.
+static class Game
 {
     // The saves go to a fresh folder of this run, set before SavingScript reads the path.
     [ModuleInitializer]
     internal static void PointSavesAtATemporaryFolder()
+        => Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "parkour-tests-" + Guid.NewGuid()));
+
+    // A first start: no saves, the statics as at launch, then the MainMenu.
+    public static void Start()
     {
-        var folder = Path.Combine(Path.GetTempPath(), "parkour-tests-" + Guid.NewGuid());
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
+        Scenes.Register();
+        foreach (var file in Directory.GetFiles(Application.persistentDataPath))
+            File.Delete(file);
+        SavingScript.timesList.Clear();
+        OptionsScript.index = 1;
+        typeof(OptionsScript).GetField("csvFile", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        (Physics.gravity, Time.timeScale, Host.quit, CameraMovement.mouseAxis) = (Vector3.up * -20, 1, false, Vector2.zero);
+        Menu();
+        Host.errors.Clear();
     }
+
+    public static void Menu()
+    {
+        SceneManager.LoadScene(0);
+        Host.Run(2);
+    }
+
+    // From the menu's level select, as the player picks and starts a level.
+    public static void Play(string level)
+    {
+        Host.Click("Play");
+        Host.Click(level);
+        Host.Click("Start");
+        Host.Run(2);
+        Assert.Equal(level, SceneManager.GetActiveScene().name);
+    }
+
+    public static bool RunUntil(Func<bool> done, int frames = 3600)
+    {
+        for (int i = 0; i < frames && !done(); i++)
+            Host.Run();
+        return done();
+    }
+
+    public static void Hold(string control, int frames)
+    {
+        Host.Press(control);
+        Host.Run(frames);
+        Host.Release(control);
+    }
+
+    public static void Tap(string control) => Hold(control, 1);
+
+    public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
+
+    public static T Field<T>(object target, string name)
+        => (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 }
