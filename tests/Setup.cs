@@ -23,11 +23,17 @@ static class Game
         foreach (var file in Directory.GetFiles(Application.persistentDataPath))
             File.Delete(file);
         SavingScript.timesList.Clear();
+        (Physics.gravity, Time.timeScale, Host.quit, CameraMovement.mouseAxis) = (Vector3.up * -20, 1, false, Vector2.zero);
+        Restart();
+        Host.errors.Clear();
+    }
+
+    // The game started again: the statics that a new process starts with, then the MainMenu.
+    public static void Restart()
+    {
         OptionsScript.index = 1;
         typeof(OptionsScript).GetField("csvFile", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        (Physics.gravity, Time.timeScale, Host.quit, CameraMovement.mouseAxis) = (Vector3.up * -20, 1, false, Vector2.zero);
         Menu();
-        Host.errors.Clear();
     }
 
     public static void Menu()
@@ -61,6 +67,14 @@ static class Game
     }
 
     public static void Tap(string control) => Hold(control, 1);
+
+    // The player types into a field and ends the edit.
+    public static void Type(string field, string text)
+    {
+        var input = Find<UnityEngine.UI.InputField>(field);
+        input.text = text;
+        input.onEndEdit.Invoke(text);
+    }
 
     public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 

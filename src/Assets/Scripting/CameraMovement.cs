@@ -54,6 +54,7 @@ public class CameraMovement : MonoBehaviour
 
     public static void ChangeSensitivity()
     {
+        DeleteSensitivity();
         SavingScript.input.CameraMovement.CameraControl.performed += cameraControlHandler;
     }
 }
