@@ -64,6 +64,7 @@ static class Game
         Host.Press(control);
         Host.Run(frames);
         Host.Release(control);
+        Host.Run();
     }
 
     public static void Tap(string control) => Hold(control, 1);
@@ -75,6 +76,8 @@ static class Game
         input.text = text;
         input.onEndEdit.Invoke(text);
     }
+
+    public static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 0.1f, $"{actual} is not {expected}");
 
     public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
