@@ -159,15 +159,15 @@ public static class Scenes
             .Set("optionsReturnButton", optionsBack);
     }
 
-    // Floor, player, and the moves' obstacles beside the course: a tall wall, a ledge, a low roof,
-    // a grapple target and a deadly strip.
+    // Floor, player, and the moves' obstacles: a tall wall beside the course, a ledge to the left, a low roof
+    // behind, a grapple target to the right and a deadly strip.
     static GameObject Course(Transform firstCheck)
     {
         Add<EventSystem>("EventSystem", null);
         Box("Floor", new Vector3(0, -0.5f, 100), new Vector3(60, 1, 260));
-        Box("Wall", new Vector3(-8, 2.5f, 60), new Vector3(1, 5, 40));
-        Box("Ledge", new Vector3(-20, 1, 20), new Vector3(4, 2, 4));
-        Box("Tunnel", new Vector3(-20, 2.25f, 40), new Vector3(4, 0.5f, 4));
+        Box("Wall", new Vector3(-1.9f, 2.5f, 60), new Vector3(1, 5, 40));
+        Box("Ledge", new Vector3(-20, 0.85f, 0), new Vector3(4, 1.7f, 4));
+        Box("Tunnel", new Vector3(0, 2.25f, -20), new Vector3(4, 0.5f, 4));
         Box("GrappleTarget", new Vector3(6, 2.4f, 10), Vector3.one, layer: 8);
         Box("Lava", new Vector3(20, 0.5f, 100), new Vector3(8, 1, 260), layer: 0, trigger: true).tag = "RespawnTag";
 
@@ -185,7 +185,7 @@ public static class Scenes
         cam.transform.localPosition = Vector3.up * 2.4f;
         player.AddComponent<PlayerMovement>().Set("player", player).Set("walkSource", player.AddComponent<AudioSource>()).Set("jumpSource", player.AddComponent<AudioSource>())
             .Set("normSpeed", 9.75f).Set("jumpForce", 8f).Set("fpCam", cam).Set("normalCollider", Capsule(2.5f)).Set("slidingCollider", Capsule(1, on: false))
-            .Set("crouchingCollider", Capsule(1.5f, on: false)).Set("normalWallCollider", Capsule(2.5f, 0.6f));
+            .Set("crouchingCollider", Capsule(1.5f, on: false)).Set("normalWallCollider", Capsule(2.5f, 0.8f));
         player.AddComponent<CameraMovement>().Set("player", player).Set("fpCam", cam).Set("firstCheck", firstCheck.gameObject);
         return player;
     }

@@ -8,6 +8,7 @@ public class SavingTests
     [Fact]
     public void TimesSettingsAndKeybindsSurviveASaveAndALoad_AndDeletingBringsBackTheDefaults()
     {
+        Game.Start();
         SavingScript.timesList = new Dictionary<string, decimal> { ["1"] = 12.345m };
         SavingScript.SaveTimes();
         SavingScript.playerSett = new PlayerSettings(language: "Čeština", fsMode: FullScreenMode.Windowed, camSensitivity: 25);

@@ -23,6 +23,9 @@ static class Game
         foreach (var file in Directory.GetFiles(Application.persistentDataPath))
             File.Delete(file);
         SavingScript.timesList.Clear();
+        foreach (var key in new[] { "w", "a", "s", "d", "space", "leftCtrl", "escape", "r", "t", "m", "i", "k" })
+            Host.Release("<Keyboard>/" + key);
+        Host.Release("<Mouse>/rightButton");
         (Physics.gravity, Time.timeScale, Host.quit, CameraMovement.mouseAxis) = (Vector3.up * -20, 1, false, Vector2.zero);
         Restart();
         Host.errors.Clear();

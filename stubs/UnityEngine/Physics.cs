@@ -1,6 +1,6 @@
 // A plain stand-in for Unity's physics and renderers (not Unity, not PhysX): colliders are axis-aligned boxes,
 // queries honour layer masks and skip disabled colliders and triggers, rigidbodies move under velocity, forces
-// and gravity, stop on top of solid boxes and get OnTriggerEnter; joints, lines and materials hold their values.
+// and gravity, stop on solid boxes and get OnTriggerEnter; joints, lines and materials hold their values.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -175,7 +175,7 @@ namespace UnityEngine
             return hitInfo.collider != null;
         }
 
-        // One step: forces and gravity, the move, a stop on top of a solid box fallen into, then OnTriggerEnter
+        // One step: forces and gravity, the move, a stop on top of a solid box fallen into or against its side, then OnTriggerEnter
         // on the body's scripts for each trigger that its colliders start to overlap.
         internal static void Step()
         {
@@ -184,19 +184,34 @@ namespace UnityEngine
             {
                 var own = rb.gameObject.components.OfType<Collider>().Where(c => c.Live).ToList();
                 var body = own.Where(c => !c.isTrigger).ToList();
-                float Bottom() => body.Count == 0 ? rb.transform.position.y : body.Min(c => c.Box.min.y);
+                var others = Solids(~0).Except(own).ToList();
+                (Vector3 min, Vector3 max) Bounds() => (body.Select(b => b.Box.min).Aggregate(Vector3.Min), body.Select(b => b.Box.max).Aggregate(Vector3.Max));
+                bool Touches(Collider c) => body.Any(b => Overlap(b.Box, c.Box));
 
                 rb.velocity += rb.impulse / rb.mass + rb.force * (dt / rb.mass) + (rb.useGravity ? gravity * dt : Vector3.zero);
                 rb.force = rb.impulse = Vector3.zero;
-                float bottom = Bottom();
+                var before = others.Where(Touches).ToList();
+                float bottom = body.Count > 0 ? Bounds().min.y : 0;
                 rb.transform.position += rb.velocity * dt;
-                if (rb.velocity.y <= 0)
-                    foreach (var c in Solids(~0).Except(own))
-                        if (bottom >= c.Box.max.y - 0.01f && body.Any(b => Overlap(b.Box, c.Box)))
-                        {
-                            rb.transform.position += Vector3.up * (c.Box.max.y - Bottom());
-                            rb.velocity.y = 0;
-                        }
+                foreach (var c in others.Except(before))
+                {
+                    if (!Touches(c))
+                        continue;
+                    var (min, max) = c.Box;
+                    var (bmin, bmax) = Bounds();
+                    if (rb.velocity.y <= 0 && bottom >= max.y - 0.01f)
+                    {
+                        rb.transform.position += Vector3.up * (max.y - bmin.y);
+                        rb.velocity.y = 0;
+                        continue;
+                    }
+                    // Against a side: out along the shallower horizontal axis, that part of the velocity stopped.
+                    int axis = MathF.Min(bmax.x - min.x, max.x - bmin.x) < MathF.Min(bmax.z - min.z, max.z - bmin.z) ? 0 : 2;
+                    var p = rb.transform.position;
+                    p[axis] += bmax[axis] - min[axis] < max[axis] - bmin[axis] ? min[axis] - bmax[axis] : max[axis] - bmin[axis];
+                    rb.transform.position = p;
+                    rb.velocity[axis] = 0;
+                }
 
                 var touching = Colliders().Except(own).Where(c => c.isTrigger && own.Any(b => Overlap(b.Box, c.Box))).ToList();
                 foreach (var trigger in touching.Except(rb.touching))
