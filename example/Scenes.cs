@@ -230,7 +230,7 @@ public static class Scenes
 
     static void LevelTwo()
     {
-        var s = new[] { "Start", "Middle", "LeftSide", "RightSide", "BetweenStartAndMid", "LastPart", "Finish" }.Select(n => Obj(n, null, n is "Start" or "BetweenStartAndMid")).ToArray();
+        var s = new[] { "Start", "Middle", "LeftSide", "RightSide", "BetweenStartAndMid", "LastPart", "FinishPart" }.Select(n => Obj(n, null, n is "Start" or "BetweenStartAndMid")).ToArray();
         var parts = new[] { "LeftPartA", "LeftPartB", "RightPartA", "RightPartB" }.Select((n, i) => Obj(n, s[2 + i / 2], i % 2 == 0)).ToArray();
         Box("LeftTrigger", new Vector3(-11, 2, 15), new Vector3(20, 4, 1), s[0], 0, true);
         Box("RightTrigger", new Vector3(11, 2, 15), new Vector3(20, 4, 1), s[0], 0, true);
