@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -36,7 +35,7 @@ public static class Scenes
         return go;
     }
 
-    static T Add<T>(string name, GameObject parent, bool active = true) where T : Component, new() => Obj(name, parent, active).AddComponent<T>();
+    static T Add<T>(string name, GameObject parent) where T : Component, new() => Obj(name, parent).AddComponent<T>();
 
     static Text Label(string name, GameObject parent, string id = null)
     {

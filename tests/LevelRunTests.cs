@@ -9,14 +9,8 @@ public class LevelRunTests
     const string W = "<Keyboard>/w";
 
     static RespawnScript Respawn => RespawnScript.Instance;
-    static Transform Player => GameObject.Find("Player").transform;
-
-    static void WalkUntil(System.Func<bool> done)
-    {
-        Host.Press(W);
-        Assert.True(Game.RunUntil(done));
-        Host.Release(W);
-    }
+    static Transform Player => Game.Player;
+    static void WalkUntil(System.Func<bool> done) => Assert.True(Game.WalkUntil(W, done));
 
     // Level "1" from the menu: to Checkpoint1, a wait, then to the finish; what the finish canvas shows.
     static (string time, string review, string medal) Run(int waitFrames)

@@ -7,16 +7,9 @@ public class LevelTests
 {
     const string W = "<Keyboard>/w";
 
-    static Transform Player => GameObject.Find("Player").transform;
+    static Transform Player => Game.Player;
     static bool Active(string name) => GameObject.Find(name) != null;
-
-    static bool WalkUntil(string key, System.Func<bool> done)
-    {
-        Host.Press(key);
-        bool reached = Game.RunUntil(done);
-        Host.Release(key);
-        return reached;
-    }
+    static bool WalkUntil(string key, System.Func<bool> done) => Game.WalkUntil(key, done);
 
     [Fact]
     public void Tutorial_TeachesWithThePlayersKeys_DissolvesWallsAtCheckpoints_RespawnsPausesAndFinishes()
@@ -113,7 +106,9 @@ public class LevelTests
         Host.Press(W);
         Assert.True(Game.RunUntil(() => Player.position.z > 140));
         Game.Near(new Vector3(3, 2, 150), Player.position);
-        Assert.Equal((270f, "RespawnTag", "RespawnTag", false), (CameraMovement.mouseAxis.x, GameObject.Find("FrontWall").tag, GameObject.Find("BackWall").tag, Active("Portal2")));
+        var frontWall = GameObject.Find("FrontWall");
+        Assert.Equal((270f, "RespawnTag", "RespawnTag", false), (CameraMovement.mouseAxis.x, frontWall.tag, GameObject.Find("BackWall").tag, Active("Portal2")));
+        Assert.Equal(Color.red, frontWall.GetComponent<Renderer>().material.GetVector("_EmissionColor"));
         Assert.True(Game.RunUntil(() => RespawnScript.Instance.index == 4));
         Host.Release(W);
         Game.Tap("<Keyboard>/r");

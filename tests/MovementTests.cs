@@ -6,7 +6,7 @@ public class MovementTests
 {
     const string W = "<Keyboard>/w", S = "<Keyboard>/s", Space = "<Keyboard>/space", Ctrl = "<Keyboard>/leftCtrl", Grapple = "<Mouse>/rightButton";
 
-    static Transform Player => GameObject.Find("Player").transform;
+    static Transform Player => Game.Player;
     static Rigidbody Body => Player.GetComponent<Rigidbody>();
     static PlayerMovement Moves => Player.GetComponent<PlayerMovement>();
     static float Speed => new Vector3(Body.velocity.x, 0, Body.velocity.z).magnitude;

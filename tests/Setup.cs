@@ -62,6 +62,17 @@ static class Game
         return done();
     }
 
+    public static Transform Player => GameObject.Find("Player").transform;
+
+    // Holds the key until done, as a player walks somewhere.
+    public static bool WalkUntil(string key, Func<bool> done)
+    {
+        Host.Press(key);
+        bool reached = RunUntil(done);
+        Host.Release(key);
+        return reached;
+    }
+
     public static void Hold(string control, int frames)
     {
         Host.Press(control);

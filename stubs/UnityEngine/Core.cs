@@ -81,7 +81,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
@@ -154,13 +153,15 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
         public Quaternion localRotation = Quaternion.identity;
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
-
-        public void SetParent(Transform parent)
+        public Transform parent
         {
-            parentTransform?.children.Remove(this);
-            parentTransform = parent;
-            parent?.children.Add(this);
+            get => parentTransform;
+            set
+            {
+                parentTransform?.children.Remove(this);
+                parentTransform = value;
+                value?.children.Add(this);
+            }
         }
 
         public Vector3 position
