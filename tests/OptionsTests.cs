@@ -34,7 +34,7 @@ public class OptionsTests
         Assert.Equal((-1, "", false, "Unlimited"), (Application.targetFrameRate, field.text, field.interactable, Scenes.Text("Unlimited")));
 
         Host.Click("DefaultVideo");
-        Assert.Equal((60, 1, true, 60f), (SavingScript.playerSett.maxFps, SavingScript.playerSett.vsync, vsync.isOn, fps.value));
+        Assert.Equal((60, 1, true, 60f, 3), (SavingScript.playerSett.maxFps, SavingScript.playerSett.vsync, vsync.isOn, fps.value, resolution.options.Count));
     }
 
     [Fact]

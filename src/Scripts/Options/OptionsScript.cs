@@ -146,6 +146,7 @@ public class OptionsScript : MonoBehaviour
         //Resolutions
         List<string> res = Screen.resolutions.ToList().ConvertAll(x => $"{x.width} x {x.height}").Distinct().ToList();
         res.Reverse();
+        resolutionDropdown.options.Clear();
         resolutionDropdown.AddOptions(res);
 
         resolutionDropdown.value = resolutionDropdown.options.FindIndex(i => i.text.Equals(string.Format("{0} x {1}", Screen.currentResolution.width, Screen.currentResolution.height)));
