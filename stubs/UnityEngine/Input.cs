@@ -19,22 +19,25 @@ namespace UnityEngine.InputSystem
 
     public interface IInputActionCollection2 : IEnumerable<InputAction> { }
 
-    public class InputActionMap
+    public sealed class InputActionMap
     {
-        readonly List<InputAction> list = new();
+        internal readonly List<InputAction> list = new();
         public string name { get; }
         public IReadOnlyList<InputAction> actions => list;
         public InputActionMap(string name) => this.name = name;
 
-        public InputAction AddAction(string name, InputActionType type = default, string binding = null, string processors = null)
-        {
-            var action = new InputAction(name, type, binding, processors) { actionMap = this };
-            list.Add(action);
-            return action;
-        }
-
         public void Enable() => list.ForEach(a => a.Enable());
         public void Disable() => list.ForEach(a => a.Disable());
+    }
+
+    public static class InputActionSetupExtensions
+    {
+        public static InputAction AddAction(this InputActionMap map, string name, InputActionType type = default, string binding = null, string processors = null)
+        {
+            var action = new InputAction(name, type, binding, processors) { actionMap = map };
+            map.list.Add(action);
+            return action;
+        }
     }
 
     public class InputAction

@@ -13,7 +13,18 @@ public class PlayerNewMovement : IInputActionCollection2
     public IEnumerator<InputAction> GetEnumerator() => Movement.actions.Concat(PlayerInteractions.actions).Concat(CameraMovement.actions).GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-    public class MovementActions : InputActionMap
+    // Each set of actions wraps its action map, as the Input System's map is sealed.
+    public abstract class Actions
+    {
+        readonly InputActionMap map;
+        protected Actions(string name) => map = new InputActionMap(name);
+        protected InputAction AddAction(string name, InputActionType type, string binding = null, string processors = null) => map.AddAction(name, type, binding, processors: processors);
+        public IReadOnlyList<InputAction> actions => map.actions;
+        public void Enable() => map.Enable();
+        public void Disable() => map.Disable();
+    }
+
+    public class MovementActions : Actions
     {
         public readonly InputAction Move, MoveBindingHelperW, MoveBindingHelperA, MoveBindingHelperS, MoveBindingHelperD, Jump, Crouch, ShootGrapling;
 
@@ -32,7 +43,7 @@ public class PlayerNewMovement : IInputActionCollection2
         }
     }
 
-    public class PlayerInteractionsActions : InputActionMap
+    public class PlayerInteractionsActions : Actions
     {
         public readonly InputAction RespawnLastCheck, Pause, DeleteSaves, ReloadScene, ShowHideMedalTimers;
 
@@ -46,7 +57,7 @@ public class PlayerNewMovement : IInputActionCollection2
         }
     }
 
-    public class CameraMovementActions : InputActionMap
+    public class CameraMovementActions : Actions
     {
         public readonly InputAction CameraControl;
 
