@@ -97,6 +97,27 @@ public class OptionsTests
     }
 
     [Fact]
+    public void DefaultKeybinds_InALevelsPause_KeepTheLevelsControls_AndNoneAfterLeaving()
+    {
+        Game.Start();
+        Game.Play("1");
+        Game.Tap("<Keyboard>/escape");
+        Host.Click("PauseOptions");
+        Host.Click("DefaultKeybinds");
+        Host.Click("OptionsBack");
+        Host.Click("Resume");
+        Game.Tap("<Keyboard>/space");
+        Host.Run(5);
+        Assert.True(Game.Player.position.y > 0.5f);
+        Game.Tap("<Keyboard>/escape");
+        Host.Click("PauseMainMenu");
+        Host.Run(2);
+        Game.Tap("<Keyboard>/t");
+        Host.Run(2);
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
     public void Rebinding_IsCanceledByEscape()
     {
         OpenOptions();

@@ -18,7 +18,7 @@ public class SavingTests
         SavingScript.SaveKeybinds();
 
         SavingScript.timesList = new Dictionary<string, decimal>();
-        SavingScript.playerSett = null;
+        (SavingScript.playerSett, SavingScript.input) = (null, null);
         SavingScript.LoadTimes();
         SavingScript.LoadSettings();
         SavingScript.LoadKeybinds();

@@ -20,6 +20,8 @@ static class Game
     public static void Start()
     {
         Scenes.Register();
+        Menu();
+        SavingScript.input = null;
         foreach (var file in Directory.GetFiles(Application.persistentDataPath))
             File.Delete(file);
         SavingScript.timesList.Clear();
@@ -34,7 +36,9 @@ static class Game
     // The game started again: the statics that a new process starts with, then the MainMenu.
     public static void Restart()
     {
+        Menu();
         OptionsScript.index = 1;
+        SavingScript.input = null;
         typeof(OptionsScript).GetField("csvFile", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Menu();
     }

@@ -194,6 +194,13 @@ namespace UnityEngine.InputSystem
         public static string SaveBindingOverridesAsJson(this IInputActionCollection2 actions)
             => JsonSerializer.Serialize(actions.SelectMany(a => a.bindings.Select((b, i) => new Override(Key(a), i, b.overridePath))).Where(o => o.path != null));
 
+        public static void RemoveAllBindingOverrides(this IInputActionCollection2 actions)
+        {
+            foreach (var a in actions)
+                for (int i = 0; i < a.bindings.Count; i++)
+                    a.SetOverride(i, null);
+        }
+
         public static void LoadBindingOverridesFromJson(this IInputActionCollection2 actions, string json)
         {
             foreach (var o in JsonSerializer.Deserialize<Override[]>(json))

@@ -49,7 +49,7 @@ public class SavingScript
 
     public static void LoadKeybinds()
     {
-        input = new PlayerNewMovement();
+        input ??= new PlayerNewMovement();
         if (File.Exists(keybindPath))
         {
             keybindsJson = File.ReadAllText(keybindPath);
@@ -61,7 +61,7 @@ public class SavingScript
     public static void DeleteKeybinds()
     {
         File.Delete(keybindPath);
-        input = new PlayerNewMovement();
+        input.RemoveAllBindingOverrides();
     }
 
     public static void SaveSettings()
