@@ -16,7 +16,8 @@ static class Game
     internal static void PointSavesAtATemporaryFolder()
         => Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "parkour-tests-" + Guid.NewGuid()));
 
-    // A first start: no saves, the statics as at launch, then the MainMenu.
+    // A first start: no saves, the statics as at launch, then the MainMenu. The last test's scene goes first,
+    // so that its scripts let go of the input.
     public static void Start()
     {
         Scenes.Register();
@@ -36,7 +37,6 @@ static class Game
     // The game started again: the statics that a new process starts with, then the MainMenu.
     public static void Restart()
     {
-        Menu();
         OptionsScript.index = 1;
         SavingScript.input = null;
         typeof(OptionsScript).GetField("csvFile", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
