@@ -22,7 +22,6 @@ static class Game
     {
         Scenes.Register();
         Menu();
-        SavingScript.input = null;
         foreach (var file in Directory.GetFiles(Application.persistentDataPath))
             File.Delete(file);
         SavingScript.timesList.Clear();
