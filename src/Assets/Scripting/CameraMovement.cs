@@ -9,7 +9,7 @@ public class CameraMovement : MonoBehaviour
 
     public static Vector2 mouseAxis;
 
-    private static readonly System.Action<InputAction.CallbackContext> cameraControlHandler = var => mouseAxis += var.ReadValue<Vector2>() * SavingScript.playerSett.camSensitivity;
+    private static readonly System.Action<InputAction.CallbackContext> cameraControlHandler = context => mouseAxis += context.ReadValue<Vector2>() * SavingScript.playerSett.camSensitivity;
 
     private void OnEnable()
     {

@@ -63,9 +63,9 @@ public class PlayerMovement : MonoBehaviour
         SavingScript.input.Movement.Disable();
     }
 
-    private void MovePerformed(InputAction.CallbackContext var)
+    private void MovePerformed(InputAction.CallbackContext context)
     {
-        moveAxis = var.ReadValue<Vector2>();
+        moveAxis = context.ReadValue<Vector2>();
     }
 
     private void MoveCanceled(InputAction.CallbackContext _)

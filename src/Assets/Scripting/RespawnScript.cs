@@ -84,7 +84,7 @@ public class RespawnScript : MonoBehaviour
         transform.position = respawnPoints[index].position;
     }
 
-    private void ResetTimer(InputAction.CallbackContext idk)
+    private void ResetTimer(InputAction.CallbackContext context)
     {
         SceneManager.LoadScene(level.buildIndex);
         print("reset");

@@ -310,38 +310,38 @@ public class OptionsScript : MonoBehaviour
         switch (clickedButton)
         {
             case "MoveForward":
-                ChangeBindginsMethod(SavingScript.input.Movement.MoveBindingHelperW,true,1);
+                ChangeBindingsMethod(SavingScript.input.Movement.MoveBindingHelperW,true,1);
                 break;
 
             case "MoveBackwards":
-                ChangeBindginsMethod(SavingScript.input.Movement.MoveBindingHelperS,true,2);
+                ChangeBindingsMethod(SavingScript.input.Movement.MoveBindingHelperS,true,2);
                 break;
 
             case "MoveLeft":
-                ChangeBindginsMethod(SavingScript.input.Movement.MoveBindingHelperA,true,3);
+                ChangeBindingsMethod(SavingScript.input.Movement.MoveBindingHelperA,true,3);
                 break;
 
             case "MoveRight":
-                ChangeBindginsMethod(SavingScript.input.Movement.MoveBindingHelperD,true,4);
+                ChangeBindingsMethod(SavingScript.input.Movement.MoveBindingHelperD,true,4);
                 break;
 
             case "Jump":
-                ChangeBindginsMethod(SavingScript.input.Movement.Jump);
+                ChangeBindingsMethod(SavingScript.input.Movement.Jump);
                 break;
 
             case "Crouch":
-                ChangeBindginsMethod(SavingScript.input.Movement.Crouch);
+                ChangeBindingsMethod(SavingScript.input.Movement.Crouch);
                 break;
 
             case "Respawn":
-                ChangeBindginsMethod(SavingScript.input.PlayerInteractions.RespawnLastCheck);
+                ChangeBindingsMethod(SavingScript.input.PlayerInteractions.RespawnLastCheck);
                 break;
 
             case "Restart":
-                ChangeBindginsMethod(SavingScript.input.PlayerInteractions.ReloadScene);
+                ChangeBindingsMethod(SavingScript.input.PlayerInteractions.ReloadScene);
                 break;
             case "HideMedals":
-                ChangeBindginsMethod(SavingScript.input.PlayerInteractions.ShowHideMedalTimers);
+                ChangeBindingsMethod(SavingScript.input.PlayerInteractions.ShowHideMedalTimers);
                 break;
 
             default:
@@ -349,7 +349,7 @@ public class OptionsScript : MonoBehaviour
         }
     }
 
-    void ChangeBindginsMethod(InputAction action, bool isComposite = false, int index = 1)
+    void ChangeBindingsMethod(InputAction action, bool isComposite = false, int index = 1)
     {
         if (isComposite == false)
         {
@@ -475,9 +475,9 @@ public class OptionsScript : MonoBehaviour
         SavingScript.SaveKeybinds();
     }
 
-    public void ChangeLanguage(int nevim)
+    public void ChangeLanguage(int languageIndex)
     {
-        index = nevim + 1;
+        index = languageIndex + 1;
 
         CSVFileFill();
 
@@ -489,7 +489,7 @@ public class OptionsScript : MonoBehaviour
         //Options Header Change
         if (optionsCanvas.isActiveAndEnabled)
         {
-            if (nevim + 1 == 1)
+            if (languageIndex + 1 == 1)
             {
                 optionsHeader.text = "Options";
             }
@@ -499,7 +499,7 @@ public class OptionsScript : MonoBehaviour
             }
         }
 
-        if (nevim + 1 == 1)
+        if (languageIndex + 1 == 1)
         {
             SavingScript.playerSett.language = "English";
         }
