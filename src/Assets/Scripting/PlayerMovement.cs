@@ -192,15 +192,15 @@ public class PlayerMovement : MonoBehaviour
         wallJumpBool &= Physics.CheckCapsule(player.transform.position + Vector3.up * 1.5f, player.transform.position + Vector3.up * 1.5f, 1.5f, ~(1 << 7)) & Mathf.Abs(playerRB.velocity.x) + Mathf.Abs(playerRB.velocity.z) > 8 & !isGrounded;
         if (wallJumpBool && wallJumpDelayBool)
         {
-            Collider[] helpArray = Physics.OverlapCapsule((player.transform.position + Vector3.up * 2f), player.transform.position + Vector3.up * 1.5f, 1.5f, ~(1 << 7));
-            if (helpArray[0].gameObject.transform.localScale.y > 1.5f && helpArray[0].gameObject.layer != 9)
+            Collider[] nearbyColliders = Physics.OverlapCapsule((player.transform.position + Vector3.up * 2f), player.transform.position + Vector3.up * 1.5f, 1.5f, ~(1 << 7));
+            if (nearbyColliders[0].gameObject.transform.localScale.y > 1.5f && nearbyColliders[0].gameObject.layer != 9)
             {
                 walkSource.Play();
                 SavingScript.input.Movement.Move.Disable();
                 isWallrunning = true;
                 playerRB.useGravity = !(playerRB.velocity.y <= .5f);
                 playerRB.velocity = playerRB.velocity.y <= .5f ? playerRB.velocity - Vector3.up * playerRB.velocity.y : playerRB.velocity;
-                Physics.Raycast(player.transform.position + Vector3.up * 1.5f, (helpArray[0].transform.position - (player.transform.position + Vector3.up * 0.5f)), out RaycastHit Normal);
+                Physics.Raycast(player.transform.position + Vector3.up * 1.5f, (nearbyColliders[0].transform.position - (player.transform.position + Vector3.up * 0.5f)), out RaycastHit wallHit);
 
                 if (SavingScript.input.Movement.Jump.triggered && !hasJumped)
                 {
@@ -209,7 +209,7 @@ public class PlayerMovement : MonoBehaviour
                         jumpSource.Play();
                     }
                     playerRB.velocity -= Vector3.up * playerRB.velocity.y;
-                    playerRB.AddForce((Normal.normal * 1.2f + Vector3.up * 1.2f).normalized * (jumpForce * 1.4f), ForceMode.Impulse);
+                    playerRB.AddForce((wallHit.normal * 1.2f + Vector3.up * 1.2f).normalized * (jumpForce * 1.4f), ForceMode.Impulse);
                     StartCoroutine(Timer(1));
                 }
             }
@@ -329,8 +329,8 @@ public class PlayerMovement : MonoBehaviour
     {
         try
         {
-            Collider[] RayArray = Physics.OverlapBox(player.transform.position + transform.forward + Vector3.up * 1.2f, new Vector3(0.25f, 1.1f, 0.5f), Quaternion.identity, ~(1 << 7));
-            if (!RayArray[0].CompareTag("NotClimable") && !Physics.Raycast(new Ray(player.transform.position + Vector3.up * 2.2f, transform.forward), 1.5f) && !isGrounded && !wallJumpBool) {
+            Collider[] frontColliders = Physics.OverlapBox(player.transform.position + transform.forward + Vector3.up * 1.2f, new Vector3(0.25f, 1.1f, 0.5f), Quaternion.identity, ~(1 << 7));
+            if (!frontColliders[0].CompareTag("NotClimable") && !Physics.Raycast(new Ray(player.transform.position + Vector3.up * 2.2f, transform.forward), 1.5f) && !isGrounded && !wallJumpBool) {
                 if (SavingScript.input.Movement.Jump.triggered && !climbingBool)
                 {
                     climbingBool = true;

@@ -169,18 +169,18 @@ public class RespawnScript : MonoBehaviour
             timeReview.text = OptionsScript.index == 1 ? "You have set a new personal record" : "Zaběhl jste nový osobní rekord";
         }
 
-        decimal temp = (decimal)UIScript.Instance.timeCount;
-        if (temp < Strings.medalTimesList[level.name][2] && temp != 0)
+        decimal finalTime = (decimal)UIScript.Instance.timeCount;
+        if (finalTime < Strings.medalTimesList[level.name][2] && finalTime != 0)
         {
             finalMedalImage.sprite = medalSprites[2];
         }
         else
-        if (temp < Strings.medalTimesList[level.name][1] && temp != 0)
+        if (finalTime < Strings.medalTimesList[level.name][1] && finalTime != 0)
         {
             finalMedalImage.sprite = medalSprites[1];
         }
         else
-        if (temp < Strings.medalTimesList[level.name][0] && temp != 0)
+        if (finalTime < Strings.medalTimesList[level.name][0] && finalTime != 0)
         {
             finalMedalImage.sprite = medalSprites[0];
         }

@@ -13,7 +13,7 @@ public class TutorialScript : MonoBehaviour
     private MaterialPropertyBlock mb;
     private PlayerNewMovement input;
     private int index;
-    private bool helper, helper2 = true;
+    private bool dissolvingWall, waitingForFirstMove = true;
     private Rigidbody playerRB;
     private string jump, crouch, w, a, s, d, respawn;
 
@@ -58,14 +58,14 @@ public class TutorialScript : MonoBehaviour
 
     void Update()
     {
-        if(input.Movement.Move.WasPerformedThisFrame() && helper2)
+        if(input.Movement.Move.WasPerformedThisFrame() && waitingForFirstMove)
         {
-            helper = true;
-            helper2= false;
+            dissolvingWall = true;
+            waitingForFirstMove= false;
             index = 0;
         }
 
-        if (helper)
+        if (dissolvingWall)
         {
             if(mb.GetFloat("timeFloat") > 0.1f)
             {
@@ -78,7 +78,7 @@ public class TutorialScript : MonoBehaviour
                 mb = new MaterialPropertyBlock();
                 mb.SetFloat("keepingStillFloat", 1);
                 mb.SetFloat("timeFloat", 1);
-                helper = false;
+                dissolvingWall = false;
                 switch (index)
                 {
                     case 0:
@@ -115,17 +115,17 @@ public class TutorialScript : MonoBehaviour
             tutorialText.text = (SavingScript.playerSett.language == "English") ? "Crouch using |" + crouch + "|" : "Skrč se zmáčknutím |" + crouch + "|";
         if (other.gameObject.name.Equals("Checkpoint1"))
         {
-            helper = true;
+            dissolvingWall = true;
             index = 1;
         }
         if (other.gameObject.name.Equals("Checkpoint2"))
         {
-            helper = true;
+            dissolvingWall = true;
             index = 2;
         }
         if (other.gameObject.name.Equals("Checkpoint3"))
         {
-            helper = true;
+            dissolvingWall = true;
             index = 3;
         }
         if (other.gameObject.name.Equals("FinishCheckpoint"))
