@@ -71,9 +71,7 @@ public class RespawnScript : MonoBehaviour
         }
         if (level.name == "3" && index == 3)
         {
-            Vector3 newGravity = Vector3.up * -10;
-            Physics.gravity = newGravity;
-            Physics.gravity = newGravity;
+            Physics.gravity = Vector3.up * -10;
         }
         else
         if (level.name == "3" && index == 4)

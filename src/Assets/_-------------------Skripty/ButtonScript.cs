@@ -1,4 +1,4 @@
-using EventSys = UnityEngine.EventSystems.EventSystem;
+using UnityEngine.EventSystems;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,7 +29,7 @@ public class ButtonScript : MonoBehaviour {
     public void ExitGameMethod() => Application.Quit();
 
     public void LoadInfo() {
-        pressedButton = EventSys.current.currentSelectedGameObject.name;
+        pressedButton = EventSystem.current.currentSelectedGameObject.name;
         levelInfo.text = OptionsScript.index == 1 ? Strings.levelInfoListEN[pressedButton] : Strings.levelInfoListCZ[pressedButton];
         switch (pressedButton) {
             case "Tutorial":

@@ -415,7 +415,6 @@ public class OptionsScript : MonoBehaviour
     {
         foreach (var item in keybindButtons)
         {
-            Text i = item.GetComponentInChildren<Text>();
 
 
 
@@ -455,7 +454,7 @@ public class OptionsScript : MonoBehaviour
                     break;
             }
 
-            i.text = result;
+            item.GetComponentInChildren<Text>().text = result;
         }
     }
 

@@ -83,7 +83,7 @@ public class SavingScript
         }
         else
         {
-            playerSett = new PlayerSettings(60, 1, "English", FullScreenMode.ExclusiveFullScreen, 10, 60, true, 80f, 80f);
+            playerSett = new PlayerSettings();
             Debug.Log("Created a new PlayerSetting instance");
         }
     }
