@@ -135,8 +135,8 @@ public class PlayerMovement : MonoBehaviour
         else
         if (!isWallrunning)
         {
-            float TempWalkThreshold = isGrappled == true ? .3f : 1f;
-            playerRB.AddForce((transform.right * (moveAxis.x /2.5f) + transform.forward * (moveAxis.y /2.5f))* TempWalkThreshold);
+            float airControl = isGrappled == true ? .3f : 1f;
+            playerRB.AddForce((transform.right * (moveAxis.x /2.5f) + transform.forward * (moveAxis.y /2.5f))* airControl);
         }
 
 
